@@ -160,7 +160,8 @@ namespace KBiEdforBD.Tests
             Assert.Contains("Sesión no iniciada", e.Message);
         }
 
-        // Bajo Mono la primera llamada tras perder la sesion lanza TimeoutException.
+        // Bajo Mono la primera llamada tras perder la sesion lanza TimeoutException:
+        // ingresa de nuevo, pero no reenvia una escritura que el servidor pudo haber hecho.
         [Fact]
         public void IngresaDeNuevoCuandoSePierdeLaSesion()
         {
@@ -169,9 +170,14 @@ namespace KBiEdforBD.Tests
             Reabrir();
             Assert.Equal("guardado", edfor.AS_GetRecords("dspSesion", -1, out registros, 0, "", ref parametros, ref owner));
             Reabrir();
+            COMException e = Assert.Throws<COMException>(() => edfor.AS_ApplyUpdates("dspSesion", "otro", 0, out errores, ref owner));
+            Assert.Contains("El tiempo de inactividad ha sido superado", e.Message);
+            Assert.Equal("guardado", edfor.AS_GetRecords("dspSesion", -1, out registros, 0, "", ref parametros, ref owner));
+            Reabrir();
+            Assert.Throws<COMException>(() => edfor.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
             Assert.Equal(0, edfor.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
             Reabrir();
-            COMException e = Assert.Throws<COMException>(() => edfor.BuscarFechaServidor());
+            e = Assert.Throws<COMException>(() => edfor.BuscarFechaServidor());
             Assert.Contains("El tiempo de inactividad ha sido superado", e.Message);
         }
 

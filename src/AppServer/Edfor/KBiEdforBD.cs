@@ -57,13 +57,10 @@ namespace KBiEdforBD
                     return System.DBNull.Value;
                 return ret;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 InicializaServer();
-                ret = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (ret == null)
-                    return System.DBNull.Value;
-                return ret;
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -490,14 +487,10 @@ namespace KBiEdforBD
                 pDataOUT = pData;
                 return iResult;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 InicializaServer();
-                object[] pApp = (object[])pDataIN;
-                object[] pData;
-                int iResult = this.com.EjecutarSQL(pApp, out pData, out pStError);
-                pDataOUT = pData;
-                return iResult;
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
