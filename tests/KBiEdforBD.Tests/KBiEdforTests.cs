@@ -59,6 +59,8 @@ namespace KBiEdforBD.Tests
             Assert.Equal(new object[] { "admin" }, datos);
             Assert.Equal(1, edfor.ProgramLogin(new object[] { "admin", "" }, out datos, out error));
             Assert.Equal("Usuario o clave no válidos", error);
+            Reabrir();
+            Assert.Equal(1, edfor.ProgramLogin(new object[] { "admin", "secreto" }, out datos, out error));
         }
 
         [Fact]
