@@ -19,7 +19,7 @@ namespace KBiEdforWCF
         public static ServiceHost Abrir(int puerto)
         {
             ServiceHost host = new ServiceHost(typeof(ServidorKactus));
-            host.AddServiceEndpoint(typeof(IKBiEdforWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + puerto + "/IKBiEdforWCF");
+            host.AddServiceEndpoint(typeof(IKBiEdforWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + puerto + "/IKBiEdforWCF");
             host.Open();
             return host;
         }

@@ -204,7 +204,7 @@ namespace KBiEdforBD.Tests
         {
             int otro = PuertoLibre();
             ServiceHost grabador = new ServiceHost(typeof(Grabador));
-            grabador.AddServiceEndpoint(typeof(IKBiEdforWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + otro + "/IKBiEdforWCF");
+            grabador.AddServiceEndpoint(typeof(IKBiEdforWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + otro + "/IKBiEdforWCF");
             grabador.Open();
             edfor.Set_Appserver("localhost", otro.ToString());
             edfor.AS_GetRecords("dsp", -1, out registros, 0, null, ref parametros, ref owner);
