@@ -7,7 +7,7 @@ namespace KBiEdforBD
     [Guid("FA2D67E0-841C-42C8-BD4F-2E8D3802AD0C")]
     public interface IKBiEdfor
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string puerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         

@@ -22,11 +22,11 @@ namespace KBiEdforBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_puerto;
         void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_servidor, g_puerto);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
@@ -298,11 +298,11 @@ namespace KBiEdforBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            ServiceWrapper<KBiEdforBD.ServiceReference.IKBiEdforWCF> wrapper = new ServiceWrapper<KBiEdforBD.ServiceReference.IKBiEdforWCF>(valueA, valueB);
+            g_servidor = servidor;
+            g_puerto = puerto;
+            ServiceWrapper<KBiEdforBD.ServiceReference.IKBiEdforWCF> wrapper = new ServiceWrapper<KBiEdforBD.ServiceReference.IKBiEdforWCF>(servidor, puerto);
             com = wrapper.Channel;
         }
 
