@@ -272,7 +272,7 @@ namespace KBiEdforBD
 
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] param = (pDataIN is DBNull ? param = new object[] { "" } : (object[])pDataIN);
+            object[] param = (pDataIN is DBNull ? new object[] { "" } : (object[])pDataIN);
             try
             {
                 object[] pDataOut;
@@ -415,8 +415,7 @@ namespace KBiEdforBD
             try
             {
                 object[] pApp = (object[])pDataIN;
-                int iResult = this.com.GenerarRMT(pApp);
-                return iResult;
+                return this.com.GenerarRMT(pApp);
             }
 
             catch (FaultException e)
