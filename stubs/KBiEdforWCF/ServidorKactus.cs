@@ -16,9 +16,9 @@ namespace KBiEdforWCF
         static readonly Dictionary<string, object> datos = new Dictionary<string, object>();
         bool sesionIniciada;
 
-        public static ServiceHost Abrir(int puerto)
+        public static ServiceHost Abrir(int puerto, Type servicio = null)
         {
-            ServiceHost host = new ServiceHost(typeof(ServidorKactus));
+            ServiceHost host = new ServiceHost(servicio ?? typeof(ServidorKactus));
             host.AddServiceEndpoint(typeof(IKBiEdforWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + puerto + "/IKBiEdforWCF");
             host.Open();
             return host;

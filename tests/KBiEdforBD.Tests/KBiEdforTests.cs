@@ -203,9 +203,7 @@ namespace KBiEdforBD.Tests
         public void AS_GetRecordsEnviaTextoVacioYParametrosEnArreglo()
         {
             int otro = PuertoLibre();
-            ServiceHost grabador = new ServiceHost(typeof(Grabador));
-            grabador.AddServiceEndpoint(typeof(IKBiEdforWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + otro + "/IKBiEdforWCF");
-            grabador.Open();
+            ServiceHost grabador = ServidorKactus.Abrir(otro, typeof(Grabador));
             edfor.Set_Appserver("localhost", otro.ToString());
             edfor.AS_GetRecords("dsp", -1, out registros, 0, null, ref parametros, ref owner);
             Assert.Equal("", Grabador.Texto);
